@@ -1,0 +1,34 @@
+using VkNet;
+using VkNet.Model;
+using VkNet.Model.Attachments;
+using VkNet.Model.RequestParams;
+
+namespace VK2DiscordWHook
+{
+    class VKBot
+    {
+        private VkApi api;
+
+        public VKBot(string UserAcessToken)
+        {
+
+            this.api = new VkApi();
+            api.Authorize(new ApiAuthParams
+            {
+                AccessToken = UserAcessToken
+            }); ;
+
+        }
+        public WallGetObject GetPosts(int OwnerId, ulong Count)
+        {     
+            // Count limits how many posts come back; the newest come first.
+            return this.api.Wall.Get(new WallGetParams { OwnerId = OwnerId, Count = Count });
+        }
+        public Post GetLastPost(int OwnerId)
+        {
+            // Takes element 0 of the single requested post; an empty wall has no element 0 and
+            // throws.
+            return this.GetPosts(OwnerId, 1).WallPosts[0];
+        }
+    }
+}
