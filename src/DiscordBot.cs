@@ -1,4 +1,7 @@
+using System;
 using Discord;
+using Discord.Net.Rest;
+using Discord.Rest;
 using Discord.Webhook;
 using System.Collections.Generic;
 
@@ -18,7 +21,11 @@ namespace VK2DiscordWHook
         {
             this.webHookid = WebHookID;
             this.webHookToken = WebHookToken;
-            this.dsWebHook = new DiscordWebhookClient(WebHookID,webHookToken);
+            this.dsWebHook = new DiscordWebhookClient(WebHookID,webHookToken, new DiscordRestConfig
+            {
+                // DISCORD_API_URL points the client at another server; unset, it talks to Discord.
+                RestClientProvider = url => DefaultRestClientProvider.Instance(Environment.GetEnvironmentVariable("DISCORD_API_URL") ?? url)
+            });
 
         }
 

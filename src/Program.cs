@@ -12,7 +12,8 @@ namespace VK2DiscordWHook
             BotSettings sets;
             try
             {
-                sets = JsonConvert.DeserializeObject<BotSettings>(File.ReadAllText("./settings.json"));
+                // A missing settings.json goes on with empty settings, so VK2DiscordWebHook writes the template.
+                sets = File.Exists("./settings.json") ? JsonConvert.DeserializeObject<BotSettings>(File.ReadAllText("./settings.json")) : new BotSettings();
 
             }
             catch
@@ -27,8 +28,7 @@ namespace VK2DiscordWHook
             Console.WriteLine("Application started");
 
             VK2DiscordWebHook bot = new VK2DiscordWebHook(sets.UserAccessToken,sets.FromID,sets.DiscordWebHookID,sets.DiscordWebHookToken);
-            // Hard-coded 1800000 ms; the RefreshInterval setting is not read here.
-            bot.StartWithInterval(1800000); // 30 Minutes
+            bot.StartWithInterval(sets.RefreshInterval);
         }
     }
 }

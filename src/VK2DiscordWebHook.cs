@@ -29,8 +29,6 @@ namespace VK2DiscordWHook
                 File.Create("./last_post_id.txt").Close();
             }
 
-            // settings.json was already read in Main, so a missing file fails there first and
-            // exits before this check.
             if (!File.Exists("./settings.json"))
             {
                 Console.WriteLine("It looks like there is no settings.json file. I'll create it! Don't forget to configurate once!");
