@@ -11,7 +11,7 @@ namespace VK2DiscordWHook
     /// Wraps one chat webhook; each instance sends only to the webhook id and token it was built
     /// with.
     /// </summary>
-    class DiscordBot
+    class DiscordBot : IDisposable
     {
         private readonly DiscordWebhookClient dsWebHook;
         private readonly ulong webHookid;
@@ -35,7 +35,7 @@ namespace VK2DiscordWHook
         {
         
             EmbedBuilder eb = new EmbedBuilder();
-            eb.Description = text;
+            eb.Description = text.Length > EmbedBuilder.MaxDescriptionLength ? text.Substring(0, EmbedBuilder.MaxDescriptionLength) : text;
             eb.Title = title;
             eb.Url = postURL;
             return eb.Build();
@@ -52,6 +52,8 @@ namespace VK2DiscordWHook
             ).Wait();
 
         }
+
+        public void Dispose() { dsWebHook.Dispose(); }
 
 
     }

@@ -13,7 +13,7 @@ namespace VK2DiscordWHook
             try
             {
                 // A missing settings.json goes on with empty settings, so VK2DiscordWebHook writes the template.
-                sets = File.Exists("./settings.json") ? JsonConvert.DeserializeObject<BotSettings>(File.ReadAllText("./settings.json")) : new BotSettings();
+                sets = File.Exists("./settings.json") ? JsonConvert.DeserializeObject<BotSettings>(File.ReadAllText("./settings.json")) ?? throw new JsonException() : new BotSettings();
 
             }
             catch

@@ -55,26 +55,34 @@ namespace VK2DiscordWHook
 
             while (true)
             {
-                Post post = vk.GetLastPost(FromID);
-                // Compares the raw file text with the new id; an empty file after first creation
-                // never matches, so the first run always posts.
-                if (File.ReadAllText("./last_post_id.txt") != post.Id.ToString())
+                try
                 {
-                    // The id is saved before sending, so a failed send is not retried on the next
-                    // pass.
-                    File.WriteAllText("./last_post_id.txt", post.Id.ToString());
+                    Post post = vk.GetLastPost(FromID);
+                    // Compares the raw file text with the new id; an empty file after first creation
+                    // never matches, so the first run always posts.
+                    if (File.ReadAllText("./last_post_id.txt") != post.Id.ToString())
+                    {
+                        // The id is saved before sending, so a failed send is not retried on the next
+                        // pass.
+                        File.WriteAllText("./last_post_id.txt", post.Id.ToString());
 
-                    String text = post.Text;
-                    var attachments = post.Attachments;
+                        String text = post.Text;
+                        var attachments = post.Attachments;
 
-                    // Counts follow the post text after a blank line; ids and counts go in as
-                    // plain numbers.
-                    text += "\n\n❤ " + post.Likes.Count.ToString() + " 💬 " + post.Comments.Count.ToString() + " 📢 " + post.Reposts.Count.ToString() + " **+ " + post.Attachments.Count.ToString() + " вложений** ";
-                    DiscordBot db = new DiscordBot(DiscordWebHookID, DiscordWebHookToken);
-                    // Link has the form wall{FromId}_{Id}, e.g. wall-123_45 for post 45 of
-                    // community -123.
-                    db.Send(db.GenerateEmbed(text, "#Новости", "https://vk.com/wall" + post.FromId.ToString() + "_" + post.Id.ToString()));
-                    Console.WriteLine("Posted new post. Post ID: " + post.Id.ToString() + " FromID: " + post.FromId.ToString());
+                        // Counts follow the post text after a blank line; ids and counts go in as
+                        // plain numbers.
+                        text += "\n\n❤ " + post.Likes.Count.ToString() + " 💬 " + post.Comments.Count.ToString() + " 📢 " + post.Reposts.Count.ToString() + " **+ " + post.Attachments.Count.ToString() + " вложений** ";
+                        using DiscordBot db = new DiscordBot(DiscordWebHookID, DiscordWebHookToken);
+                        // Link has the form wall{wall owner}_{Id}, e.g. wall-123_45 for post 45 of
+                        // community -123, whoever wrote it.
+                        db.Send(db.GenerateEmbed(text, "#Новости", "https://vk.com/wall" + FromID.ToString() + "_" + post.Id.ToString()));
+                        Console.WriteLine("Posted new post. Post ID: " + post.Id.ToString() + " FromID: " + post.FromId.ToString());
+                    }
+                }
+                catch (Exception e)
+                {
+                    // A failed pass (network or API error, empty wall) is printed and the next pass tries again.
+                    Console.WriteLine("Error: " + e.Message);
                 }
                 System.Threading.Thread.Sleep(Interval);
 

@@ -1,3 +1,4 @@
+using System.Linq;
 using VkNet;
 using VkNet.Model;
 using VkNet.Model.Attachments;
@@ -26,9 +27,9 @@ namespace VK2DiscordWHook
         }
         public Post GetLastPost(int OwnerId)
         {
-            // Takes element 0 of the single requested post; an empty wall has no element 0 and
-            // throws.
-            return this.GetPosts(OwnerId, 1).WallPosts[0];
+            // A pinned post comes first whatever its age, so takes the newer of the first two;
+            // an empty wall has no post and throws.
+            return this.GetPosts(OwnerId, 2).WallPosts.OrderByDescending(post => post.Id).First();
         }
     }
 }

@@ -39,7 +39,7 @@ namespace VK2DiscordWHook
         }
 
         private void WriteWall(int newestId) => File.WriteAllText(InFolder("wall.json"), "[" + string.Join(",", new[] { newestId - 1, newestId }
-            .Select(id => "{\"id\":" + id + ",\"owner_id\":-123,\"from_id\":-123,\"text\":\"Post " + id + "\",\"likes\":{\"count\":3},"
+            .Select(id => "{\"id\":" + id + (id < newestId ? ",\"is_pinned\":1" : "") + ",\"owner_id\":-123,\"from_id\":" + id + ",\"text\":\"Post " + id + new string('.', id > 45 ? 5000 : 0) + "\",\"likes\":{\"count\":3},"
                 + "\"comments\":{\"count\":2},\"reposts\":{\"count\":1},\"attachments\":[{\"type\":\"photo\"}]}")) + "]");
 
         [Fact]
@@ -68,9 +68,14 @@ namespace VK2DiscordWHook
                 // Later passes over the same newest post send nothing; a new post goes on a later pass.
                 Thread.Sleep(1000);
                 Assert.Single(Messages());
+                // A pass that fails (here on an empty wall) doesn't stop later passes.
+                File.WriteAllText(InFolder("wall.json"), "[]");
+                Thread.Sleep(500);
                 WriteWall(46);
                 WaitFor(() => Messages().Length == 2);
-                Assert.Equal("https://vk.com/wall-123_46", (string)JObject.Parse(Messages()[1])["embeds"][0]["url"]);
+                embed = JObject.Parse(Messages()[1])["embeds"][0];
+                Assert.Equal("https://vk.com/wall-123_46", (string)embed["url"]);
+                Assert.Equal(4096, ((string)embed["description"]).Length);
                 Assert.Equal("46", File.ReadAllText(InFolder("last_post_id.txt")));
             }
             finally
@@ -78,7 +83,7 @@ namespace VK2DiscordWHook
                 program.Kill();
                 server.Kill();
             }
-            Assert.Contains("Posted new post. Post ID: 45 FromID: -123", program.StandardOutput.ReadToEnd());
+            Assert.Contains("Posted new post. Post ID: 45 FromID: 45", program.StandardOutput.ReadToEnd());
         }
 
         [Fact]

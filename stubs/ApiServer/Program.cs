@@ -1,7 +1,8 @@
 // Stand-in server for the VK API (wall.get) and Discord's webhook API, which can't be reached here.
 // Usage: ApiServer <prefix, e.g. http://127.0.0.1:5080/> <wall file> <messages file>
-// The wall file is a JSON array of posts in VK's item shape, read afresh on every request; each
-// webhook message is printed and appended to the messages file as one line.
+// The wall file is a JSON array of posts in VK's item shape, read afresh on every request and
+// answered with a pinned post first; each webhook message is printed and appended to the
+// messages file as one line.
 using System;
 using System.IO;
 using System.Linq;
@@ -34,7 +35,7 @@ namespace ApiServer
                     {
                         var posts = JArray.Parse(File.ReadAllText(args[1]))
                             .Where(post => (string)post["owner_id"] == request.QueryString["owner_id"])
-                            .OrderByDescending(post => (long)post["id"]).ToList();
+                            .OrderBy(post => post["is_pinned"] == null).ThenByDescending(post => (long)post["id"]).ToList();
                         answer = new JObject { ["response"] = new JObject { ["count"] = posts.Count,
                             ["items"] = new JArray(posts.Take(int.Parse(request.QueryString["count"]))) } }.ToString();
                     }
