@@ -33,7 +33,6 @@ namespace VK2DiscordWHook
             {
                 Console.WriteLine("It looks like there is no settings.json file. I'll create it! Don't forget to configurate once!");
                 File.Create("./settings.json").Close();
-                JsonSerializerSettings set = new JsonSerializerSettings();
                 // Writes a settings object with empty and zero values as a template; the appended
                 // // lines follow it.
                 File.WriteAllText("./settings.json", JsonConvert.SerializeObject(new BotSettings()));
@@ -67,7 +66,6 @@ namespace VK2DiscordWHook
                         File.WriteAllText("./last_post_id.txt", post.Id.ToString());
 
                         String text = post.Text;
-                        var attachments = post.Attachments;
 
                         // Counts follow the post text after a blank line; ids and counts go in as
                         // plain numbers.
