@@ -17,7 +17,7 @@ namespace VK2DiscordWHook
             api.Authorize(new ApiAuthParams
             {
                 AccessToken = UserAcessToken
-            }); ;
+            });
 
         }
         public WallGetObject GetPosts(int OwnerId, ulong Count)
